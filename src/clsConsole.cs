@@ -13,16 +13,16 @@ namespace ScoreboardConsole
         private const byte ETX = 13;
         public int SerialBaudRate = (int)SerialPortInfo._Baud;
         public event DataReadyEventHandler DataReady;
-        private bool myINI;
+        private bool myInitialized;
         public bool Initialized
         {
             get
             {
-                return myINI;
+                return myInitialized;
             }
             set
             {
-                myINI = value;
+                myInitialized = value;
             }
         }
         public enum ReadState
