@@ -151,12 +151,10 @@ namespace ScoreboardConsole
                     {
                         if (CommandBits[4] == true) // Hit
                         {
-                            string temp = "";
                             try
                             {
                                 // Three ASCII characters form the speed, e.g. " 87" trims to "87".
-                                temp = Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11]);
-                                sData[1] = temp.Trim();
+                                sData[1] = (Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11])).Trim();
                             }
                             catch (Exception)
                             {
@@ -165,11 +163,9 @@ namespace ScoreboardConsole
                         }
                         else // Pitch
                         {
-                            string temp = "";
                             try
                             {
-                                temp = Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11]);
-                                sData[0] = temp.Trim();
+                                sData[0] = (Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11])).Trim();
                             }
                             catch (Exception)
                             {
