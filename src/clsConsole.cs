@@ -84,7 +84,7 @@ namespace ScoreboardConsole
                 default:
                     // Bytes stop being stored once 17 are held, so an overlong packet is truncated
                     // rather than overflowing the buffer.
-                    if (rs == ReadState.InPacket & !(rs == ReadState.EndReached) & iNextBytePos != 17)
+                    if (rs == ReadState.InPacket && iNextBytePos != 17)
                     {
                         myBytes[iNextBytePos] = bPass;
                         iNextBytePos += 1;
@@ -125,14 +125,7 @@ namespace ScoreboardConsole
 
         private bool ETXFound(byte b)
         {
-            if (b == ETX)
-            {
-                return true;
-            }
-            else
-            {
-                return false;
-            }
+            return b == ETX;
         }
 
         private void ParsePacket(byte[] b)
