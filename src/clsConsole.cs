@@ -109,16 +109,13 @@ namespace ScoreboardConsole
                 {
                     buffer[i] = b[i];
                 }
-                if (buffer != null)
+                try
                 {
-                    try
-                    {
-                        ParsePacket(buffer);
-                    }
-                    catch (Exception)
-                    {
-                        return;
-                    }
+                    ParsePacket(buffer);
+                }
+                catch (Exception)
+                {
+                    return;
                 }
             }
         }
@@ -140,52 +137,49 @@ namespace ScoreboardConsole
                     // Bit 4 of the second byte tells hit from pitch; e.g. 0x10 (16) sets bit 4 and
                     // is read as a hit.
                     System.Collections.BitArray CommandBits = new System.Collections.BitArray(BitConverter.GetBytes(Convert.ToInt16(b[1])));
-                    if (CommandBits != null)
+                    if (CommandBits[4] == true) // Hit
                     {
-                        if (CommandBits[4] == true) // Hit
+                        try
                         {
-                            try
-                            {
-                                // Three ASCII characters form the speed, e.g. " 87" trims to "87".
-                                sData[1] = (Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11])).Trim();
-                            }
-                            catch (Exception)
-                            {
-                                return;
-                            }
+                            // Three ASCII characters form the speed, e.g. " 87" trims to "87".
+                            sData[1] = (Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11])).Trim();
                         }
-                        else // Pitch
+                        catch (Exception)
                         {
-                            try
-                            {
-                                sData[0] = (Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11])).Trim();
-                            }
-                            catch (Exception)
-                            {
-                                return;
-                            }
+                            return;
                         }
-                        // Only the field just parsed is filled; the other stays null, and the ??
-                        // "" turns it into an empty string for the comparison, so a previous value
-                        // in that slot counts as a change.
-                        bool bNewData = false;
-                        for (int i = 0; i <= sData.Length - 1; i++)
+                    }
+                    else // Pitch
+                    {
+                        try
                         {
-                            if ((sData[i] ?? "") != (Data_Fields[i] ?? ""))
-                            {
-                                bNewData = true;
-                                break;
-                            }
+                            sData[0] = (Strings.ChrW(b[9]).ToString() + Strings.ChrW(b[10]) + Strings.ChrW(b[11])).Trim();
                         }
-                        if (bNewData)
+                        catch (Exception)
                         {
-                            // The new array replaces the old one whole, so a pitch update clears
-                            // the last hit speed and vice versa.
-                            Data_Fields = sData;
-                            if (DataReady != null)
-                            {
-                                DataReady(Data_Fields);
-                            }
+                            return;
+                        }
+                    }
+                    // Only the field just parsed is filled; the other stays null, and the ??
+                    // "" turns it into an empty string for the comparison, so a previous value
+                    // in that slot counts as a change.
+                    bool bNewData = false;
+                    for (int i = 0; i <= sData.Length - 1; i++)
+                    {
+                        if ((sData[i] ?? "") != (Data_Fields[i] ?? ""))
+                        {
+                            bNewData = true;
+                            break;
+                        }
+                    }
+                    if (bNewData)
+                    {
+                        // The new array replaces the old one whole, so a pitch update clears
+                        // the last hit speed and vice versa.
+                        Data_Fields = sData;
+                        if (DataReady != null)
+                        {
+                            DataReady(Data_Fields);
                         }
                     }
                 }
