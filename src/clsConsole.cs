@@ -137,7 +137,7 @@ namespace ScoreboardConsole
                     // Bit 4 of the second byte tells hit from pitch; e.g. 0x10 (16) sets bit 4 and
                     // is read as a hit.
                     System.Collections.BitArray CommandBits = new System.Collections.BitArray(BitConverter.GetBytes(Convert.ToInt16(b[1])));
-                    if (CommandBits[4] == true) // Hit
+                    if (CommandBits[4]) // Hit
                     {
                         try
                         {
