@@ -50,7 +50,6 @@ namespace ScoreboardConsole
             if (Data_Fields.Length != AvailableDataFields.Length)
             {
                 Interaction.MsgBox("Contoso Serial Data Error: Data Field Length does not equal available field length", MsgBoxStyle.Critical, "Length Mismatch");
-                return;
             }
         }
 
